@@ -1,5 +1,4 @@
 using Calvirel.BrabeLor.Models;
-using Calvirel.BrabeLor.Common;
 using Calvirel.BrabeLor.Utils;
 
 namespace Calvirel.BrabeLor.BLL

@@ -1,6 +1,4 @@
 using Calvirel.BrabeLor.Models;
-using Calvirel.BrabeLor.Common;
-using Calvirel.BrabeLor.RecordEngine;
 
 namespace Calvirel.BrabeLor.BLL
 {

@@ -316,9 +316,8 @@ namespace Calvirel.BrabeLor.BLL
 
         public void UpdateItemLeftCompleted(IMovieElement element, TimeSpan time)
         {
-            // The undo item built here is never added to the undo manager, so this change is not
-            // undoable.
             UndoItem _undoItem = new UndoItem(UndoType.UNDO_UPDATELEFT, element.UniqueID, element.LibraryType, time);
+            m_undoManager.AddItem(_undoItem);
             SetLibraryByType(element.LibraryType);
         }
 
