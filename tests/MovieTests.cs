@@ -10,6 +10,9 @@ using static Calvirel.BrabeLor.Tests.TestTimeline;
 
 namespace Calvirel.BrabeLor.Tests
 {
+    /// <summary>
+    /// Making, saving, loading and exporting movies.
+    /// </summary>
     public class MovieTests
     {
         [Fact]

@@ -44,6 +44,15 @@ namespace Calvirel.BrabeLor.Tests
                                 null, type, SourceType.USER, string.Empty);
         }
 
+        /// <summary>
+        /// Adds clips named A, B, C... of these lengths in seconds to the clip track.
+        /// </summary>
+        public static IMovieElement[] AddClips(TimelineLibraryManager timeline, params double[] seconds)
+        {
+            return seconds.Select((length, i) => timeline.AddItem(Item(LibraryName.SAVED_VIDEO, length, ((char)('A' + i)).ToString()), 0))
+                          .ToArray();
+        }
+
         public static ILibraryItem Picture()
         {
             return new GraphicItem(Guid.NewGuid(), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content", "Star.png"),

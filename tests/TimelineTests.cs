@@ -9,6 +9,9 @@ using static Calvirel.BrabeLor.Tests.TestTimeline;
 
 namespace Calvirel.BrabeLor.Tests
 {
+    /// <summary>
+    /// Editing the tracks through the timeline manager.
+    /// </summary>
     public class TimelineTests
     {
         [Fact]
@@ -47,9 +50,8 @@ namespace Calvirel.BrabeLor.Tests
         public void SwitchAndMoveRearrangeTheTracks()
         {
             TimelineLibraryManager timeline = Start();
-            IMovieElement a = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 4, "A"), 0);
-            IMovieElement b = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 6, "B"), 0);
-            IMovieElement c = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 2, "C"), 0);
+            IMovieElement[] clips = AddClips(timeline, 4, 6, 2);
+            IMovieElement a = clips[0], c = clips[2];
             timeline.InsertItem(Item(LibraryName.TRANSITION, 1, "Fade"), a.UniqueID);
 
             Assert.Equal(c.UniqueID, timeline.SwitchItem(a.UniqueID, LibraryName.SAVED_VIDEO, c.UniqueID, true));
@@ -60,7 +62,7 @@ namespace Calvirel.BrabeLor.Tests
             Assert.Equal("B@0 A@6 Fade@9 C@10", Layout(Clips));
             Assert.Equal(6000d, timeline.MoveItemLocation(a, -6000, true));
             Assert.Equal("A@0 Fade@3 B@4 C@10", Layout(Clips));
-            timeline.MoveItem(b.UniqueID, LibraryName.SAVED_VIDEO, Seconds(9));
+            timeline.MoveItem(clips[1].UniqueID, LibraryName.SAVED_VIDEO, Seconds(9));
             Assert.Equal("A@0 Fade@3 C@4 B@6", Layout(Clips));
 
             IMovieElement picture = timeline.AddItem(Picture(), 1000);
@@ -75,8 +77,7 @@ namespace Calvirel.BrabeLor.Tests
         public void RemoveTakesAClipWithItsTransition()
         {
             TimelineLibraryManager timeline = Start();
-            IMovieElement a = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 4, "A"), 0);
-            timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 6, "B"), 0);
+            IMovieElement a = AddClips(timeline, 4, 6)[0];
             IMovieElement fade = timeline.InsertItem(Item(LibraryName.TRANSITION, 1, "Fade"), a.UniqueID);
 
             Assert.Equal(new object[] { a, fade }, timeline.RemoveItem(a.UniqueID, LibraryName.SAVED_VIDEO).ToArray());
@@ -93,8 +94,7 @@ namespace Calvirel.BrabeLor.Tests
         public void WidthsAndPositionsFollowTheZoom()
         {
             TimelineLibraryManager timeline = Start();
-            IMovieElement a = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 4, "A"), 0);
-            timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 6, "B"), 0);
+            IMovieElement a = AddClips(timeline, 4, 6)[0];
             timeline.UpdateItemsWidth(0.25, 2);
 
             ArrayList drag = new ArrayList();
@@ -156,8 +156,8 @@ namespace Calvirel.BrabeLor.Tests
         public void DragDropEffectsDependOnSourceAndTarget()
         {
             TimelineLibraryManager timeline = Start();
-            IMovieElement a = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 4, "A"), 0);
-            IMovieElement b = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 6, "B"), 0);
+            IMovieElement[] clips = AddClips(timeline, 4, 6);
+            IMovieElement a = clips[0], b = clips[1];
             IMovieElement fade = timeline.InsertItem(Item(LibraryName.TRANSITION, 1, "Fade"), a.UniqueID);
             IMovieElement picture = timeline.AddItem(Picture(), 0);
             DragDropEffects all = DragDropEffects.Copy | DragDropEffects.Move;

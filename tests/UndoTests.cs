@@ -8,6 +8,9 @@ using static Calvirel.BrabeLor.Tests.TestTimeline;
 
 namespace Calvirel.BrabeLor.Tests
 {
+    /// <summary>
+    /// Taking edits back through the undo history.
+    /// </summary>
     public class UndoTests
     {
         private static readonly UndoLibraryManager Undo = UndoLibraryManager.GetInstance();
@@ -16,8 +19,7 @@ namespace Calvirel.BrabeLor.Tests
         public void UndoTakesBackAddsAndInserts()
         {
             TimelineLibraryManager timeline = Start();
-            IMovieElement a = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 4, "A"), 0);
-            timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 6, "B"), 0);
+            IMovieElement a = AddClips(timeline, 4, 6)[0];
             timeline.InsertItem(Item(LibraryName.TRANSITION, 1, "Fade"), a.UniqueID);
             timeline.InsertItem(Item(LibraryName.TRANSITION, 1, "Wipe"), a.UniqueID);
             timeline.AddItem(Picture(), 1000);
@@ -36,9 +38,8 @@ namespace Calvirel.BrabeLor.Tests
         public void UndoTakesBackMoves()
         {
             TimelineLibraryManager timeline = Start();
-            IMovieElement a = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 4, "A"), 0);
-            IMovieElement b = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 6, "B"), 0);
-            IMovieElement c = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 2, "C"), 0);
+            IMovieElement[] clips = AddClips(timeline, 4, 6, 2);
+            IMovieElement a = clips[0], b = clips[1], c = clips[2];
             timeline.InsertItem(Item(LibraryName.TRANSITION, 1, "Fade"), b.UniqueID);
             const string Before = "A@0 B@4 Fade@9 C@10";
 
@@ -69,9 +70,8 @@ namespace Calvirel.BrabeLor.Tests
         public void UndoTakesBackRemovesWidthsAndSplits()
         {
             TimelineLibraryManager timeline = Start();
-            IMovieElement a = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 4, "A"), 0);
-            IMovieElement b = timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 6, "B"), 0);
-            timeline.AddItem(Item(LibraryName.SAVED_VIDEO, 2, "C"), 0);
+            IMovieElement[] clips = AddClips(timeline, 4, 6, 2);
+            IMovieElement a = clips[0], b = clips[1];
             timeline.InsertItem(Item(LibraryName.TRANSITION, 1, "Fade"), b.UniqueID);
             const string Before = "A@0 B@4 Fade@9 C@10";
 
