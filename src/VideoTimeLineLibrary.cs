@@ -64,7 +64,7 @@ namespace Calvirel.BrabeLor.Libraries
         /// </summary>
         public override IMovieElement[] RemoveItem(IMovieElement element)
         {
-            TransitionElement transition = (element == null) ? null : GetTransitionOn(element.UniqueID);
+            TransitionElement transition = GetTransitionOn(element.UniqueID);
             base.RemoveItem(element);
             return (transition == null) ? new IMovieElement[0] : new IMovieElement[] { transition };
         }
