@@ -10,6 +10,7 @@ using Calvirel.BrabeLor.Utils;
 using Calvirel.BrabeLor.DAL;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 namespace Calvirel.BrabeLor.BLL
@@ -211,6 +212,7 @@ namespace Calvirel.BrabeLor.BLL
             if (needAddUndo && oldValue!=null)
                 m_undoManager.AddItem(new UndoItem(UndoType.UNDO_SWITCH, item.UniqueID, item.LibraryType, oldValue));
 
+            m_isUnsaved = true;
             return oldValue;
         }
 
@@ -319,6 +321,7 @@ namespace Calvirel.BrabeLor.BLL
             UndoItem _undoItem = new UndoItem(UndoType.UNDO_UPDATELEFT, element.UniqueID, element.LibraryType, time);
             m_undoManager.AddItem(_undoItem);
             SetLibraryByType(element.LibraryType);
+            m_isUnsaved = true;
         }
 
         public ArrayList GetOldValues(LibraryName libraryName)
@@ -771,8 +774,10 @@ namespace Calvirel.BrabeLor.BLL
                 {
                     // Any failure while sampling falls back to a blank 80x60 thumbnail so the save
                     // can still go ahead.
-                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(80,60);
-                    thumbnail = SelfDefineConvert.ConvertBitmapToBitmapSource(bmp, bmp.Width, bmp.Height);
+                    using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(80,60))
+                    {
+                        thumbnail = SelfDefineConvert.ConvertBitmapToBitmapSource(bmp, bmp.Width, bmp.Height);
+                    }
                 }
 
                     
@@ -866,9 +871,8 @@ namespace Calvirel.BrabeLor.BLL
 
             int count = 0;
             // Holds the UniqueIDs of every clip except the first two and the last, so the array is
-            // sized Count - 3. A movie with fewer than three clips makes the size negative and
-            // throws.
-            Guid[] guidArr = new Guid[Clips.Count - 3];
+            // sized Count - 3, and empty for a movie with fewer than three clips.
+            Guid[] guidArr = new Guid[Math.Max(Clips.Count - 3, 0)];
             foreach (IMovieElement item in Clips)
             {
                 // The first two clips are skipped, so no random transition is ever put after them.
@@ -1181,6 +1185,7 @@ namespace Calvirel.BrabeLor.BLL
         private void ConstructGraphicCategory(ObservableCollection<ILibraryItem> collection, TimeSpan maxDuration, TimeSpan maxDurationPerElement)
         {
             if (collection.Count <= 0) return;
+            if (!collection.OfType<GraphicItem>().Any(g => g.TextType == TextSupportType.NO_SUPPORT_TEXT)) return;
             Int32 scale = 100;
             TimeSpan duration = TimeSpan.Zero;
             Random rnd = new Random();
@@ -1204,8 +1209,7 @@ namespace Calvirel.BrabeLor.BLL
                 GraphicItem gItem = item as GraphicItem;
                 // Graphics that support text are skipped, and the gap just added is taken back
                 // out. The cast assumes every item is a GraphicItem; anything else gives a null
-                // gItem and throws. A library that holds only text graphics never leaves this
-                // loop.
+                // gItem and throws.
                 if (gItem.TextType != TextSupportType.NO_SUPPORT_TEXT)
                 {
                     duration -= randomSpan;

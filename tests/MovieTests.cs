@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
+using System.Xml.Linq;
 using Calvirel.BrabeLor.BLL;
 using Calvirel.BrabeLor.Models;
 using Xunit;
@@ -77,6 +79,31 @@ namespace Calvirel.BrabeLor.Tests
             finally
             {
                 timeline.OnNoValidClips -= handler;
+                collections.ContentFolder = defaultFolder;
+            }
+        }
+
+        [Fact]
+        public void CreateMyMovieEndsWhenEveryGraphicSupportsText()
+        {
+            TimelineLibraryManager timeline = Start();
+            CollectionLibraryManager collections = CollectionLibraryManager.GetInstance();
+            string defaultFolder = collections.ContentFolder;
+            string folder = Path.Combine(MovieFolder, "text-graphics");
+            Directory.CreateDirectory(folder);
+            XDocument catalog = XDocument.Load(Path.Combine(defaultFolder, "Collections.xml"));
+            catalog.Descendants("Item").Where(item => (string)item.Attribute("Type") == "PHOTO" && item.Attribute("TextType") == null).Remove();
+            catalog.Save(Path.Combine(folder, "Collections.xml"));
+            try
+            {
+                collections.ContentFolder = folder;
+                Task<bool> creation = Task.Run(() => timeline.CreateMyMovie());
+                Assert.True(creation.Wait(TimeSpan.FromSeconds(10)), "CreateMyMovie did not finish");
+                Assert.True(creation.Result);
+                Assert.Empty(Graphics.Items);
+            }
+            finally
+            {
                 collections.ContentFolder = defaultFolder;
             }
         }
