@@ -60,26 +60,20 @@ namespace Calvirel.BrabeLor.Tests
         public void CreateMyMovieNeedsAClipOfFourSeconds()
         {
             TimelineLibraryManager timeline = Start();
-            CollectionLibraryManager collections = CollectionLibraryManager.GetInstance();
-            string defaultFolder = collections.ContentFolder;
-            string folder = Path.Combine(MovieFolder, "content");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "Collections.xml"),
-                "<Collections><Library Name='COLLECTION_CATEGORY_BACKGROUND'>" +
-                "<Item Type='COLLECTION_CATEGORY_BACKGROUND' Name='Short' Path='Short.wmv' Stop='3.9' /></Library></Collections>");
             int raised = 0;
             TimelineLibraryManager.NoValidClipsHandle handler = () => raised++;
             timeline.OnNoValidClips += handler;
             try
             {
-                collections.ContentFolder = folder;
-                Assert.False(timeline.CreateMyMovie());
+                WithCatalog(XDocument.Parse(
+                    "<Collections><Library Name='COLLECTION_CATEGORY_BACKGROUND'>" +
+                    "<Item Type='COLLECTION_CATEGORY_BACKGROUND' Name='Short' Path='Short.wmv' Stop='3.9' /></Library></Collections>"),
+                    () => Assert.False(timeline.CreateMyMovie()));
                 Assert.Equal(1, raised);
             }
             finally
             {
                 timeline.OnNoValidClips -= handler;
-                collections.ContentFolder = defaultFolder;
             }
         }
 
@@ -87,25 +81,15 @@ namespace Calvirel.BrabeLor.Tests
         public void CreateMyMovieEndsWhenEveryGraphicSupportsText()
         {
             TimelineLibraryManager timeline = Start();
-            CollectionLibraryManager collections = CollectionLibraryManager.GetInstance();
-            string defaultFolder = collections.ContentFolder;
-            string folder = Path.Combine(MovieFolder, "text-graphics");
-            Directory.CreateDirectory(folder);
-            XDocument catalog = XDocument.Load(Path.Combine(defaultFolder, "Collections.xml"));
+            XDocument catalog = XDocument.Load(Path.Combine(CollectionLibraryManager.GetInstance().ContentFolder, "Collections.xml"));
             catalog.Descendants("Item").Where(item => (string)item.Attribute("Type") == "PHOTO" && item.Attribute("TextType") == null).Remove();
-            catalog.Save(Path.Combine(folder, "Collections.xml"));
-            try
+            WithCatalog(catalog, () =>
             {
-                collections.ContentFolder = folder;
                 Task<bool> creation = Task.Run(() => timeline.CreateMyMovie());
                 Assert.True(creation.Wait(TimeSpan.FromSeconds(10)), "CreateMyMovie did not finish");
                 Assert.True(creation.Result);
                 Assert.Empty(Graphics.Items);
-            }
-            finally
-            {
-                collections.ContentFolder = defaultFolder;
-            }
+            });
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Calvirel.BrabeLor.BLL;
 using Calvirel.BrabeLor.DAL;
 using Calvirel.BrabeLor.Libraries;
@@ -36,6 +37,27 @@ namespace Calvirel.BrabeLor.Tests
             timeline.CreateEmptyMovie();
             timeline.SaveMovie("empty");
             return timeline;
+        }
+
+        /// <summary>
+        /// Runs the action with the stock collections read from this catalog instead of the shipped one.
+        /// </summary>
+        public static void WithCatalog(XDocument catalog, Action run)
+        {
+            CollectionLibraryManager collections = CollectionLibraryManager.GetInstance();
+            string defaultFolder = collections.ContentFolder;
+            string folder = Path.Combine(MovieFolder, "content");
+            Directory.CreateDirectory(folder);
+            catalog.Save(Path.Combine(folder, "Collections.xml"));
+            try
+            {
+                collections.ContentFolder = folder;
+                run();
+            }
+            finally
+            {
+                collections.ContentFolder = defaultFolder;
+            }
         }
 
         public static ILibraryItem Item(LibraryName type, double seconds, string name)
