@@ -968,8 +968,8 @@ namespace Calvirel.BrabeLor.BLL
             // title. ConstructGraphicCategory offsets its start by the same 5 seconds.
             position += SelfDefineConvert.ConvertTimeSpanToDouble(TimeSpan.FromMilliseconds(5*1000d));//5000ms for title
             List<ILibraryItem> collection_back = new List<ILibraryItem>();//background
-            List<ILibraryItem> collection_remot = new List<ILibraryItem>();//remote video
-            List<ILibraryItem> collection_trans = new List<ILibraryItem>();
+            List<ILibraryItem> collection_remote = new List<ILibraryItem>();//remote video
+            List<ILibraryItem> collection_foundation = new List<ILibraryItem>();
 
             ILibraryItem introItemInCollection = null;
             ILibraryItem outroItemInCollection = null;
@@ -1002,10 +1002,10 @@ namespace Calvirel.BrabeLor.BLL
                             collection_back.Add(item);
                             break;
                         case LibraryName.REMOTE_VIDEO:
-                            collection_remot.Add(item);
+                            collection_remote.Add(item);
                             break;
                         case LibraryName.ACTIVITY_FOUNDATION:
-                            collection_trans.Add(item);
+                            collection_foundation.Add(item);
                             break;
                     }
                 }
@@ -1015,8 +1015,8 @@ namespace Calvirel.BrabeLor.BLL
             // collection, otherwise Random.Next(0, 0) returns 0 and indexing the empty list
             // throws. The intro and outro must also be present, or the next line dereferences
             // null.
-            ILibraryItem remoteItem = collection_remot[rnd.Next(0, collection_remot.Count)];//one from remote clips
-            ILibraryItem transItem = collection_trans[rnd.Next(0,collection_trans.Count)];
+            ILibraryItem remoteItem = collection_remote[rnd.Next(0, collection_remote.Count)];//one from remote clips
+            ILibraryItem foundationItem = collection_foundation[rnd.Next(0,collection_foundation.Count)];
             // Trims the one-minute budget by the intro and outro lengths plus 10 seconds, for the
             // two 5-second title items. Example: a 6 s intro and 4 s outro leave 60 - 6 - 4 - 10 =
             // 40 s for background clips.
@@ -1030,8 +1030,8 @@ namespace Calvirel.BrabeLor.BLL
             thumbNail = Images.GetVideoThumbnail(remoteItem.FullPath, TimeSpan.FromSeconds(0));
             // Builds a 5-second title from the chosen remote item. The cast to TitleItem assumes
             // the remote item is a TitleItem; anything else gives null and throws.
-            TitleItem item1 = new TitleItem(remoteItem.UniqueID, remoteItem.FullPath, remoteItem.Name, remoteItem.Description, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5), thumbNail, remoteItem.LibraryType, (remoteItem as TitleItem).SupportedAreas, remoteItem.SourceType, string.Empty);
-            m_clipsLibrary.AddItem(item1, position);//add title item
+            TitleItem titleItem = new TitleItem(remoteItem.UniqueID, remoteItem.FullPath, remoteItem.Name, remoteItem.Description, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5), thumbNail, remoteItem.LibraryType, (remoteItem as TitleItem).SupportedAreas, remoteItem.SourceType, string.Empty);
+            m_clipsLibrary.AddItem(titleItem, position);//add title item
 
             while (duration < maxDuration)
             {
@@ -1043,23 +1043,23 @@ namespace Calvirel.BrabeLor.BLL
                         {
                             clipSource = TimeSpan.FromSeconds(5);
                         }
-                        double Total1 = clipSource.TotalMilliseconds;
+                        double sourceMilliseconds = clipSource.TotalMilliseconds;
 
                         int bgnMiliSeconds, endMiliSeconds;
                         // Short sources are used whole. Longer ones get a random window of
                         // maxDurationPerElement. Example: a 20 s source with a 6 s limit starts
                         // somewhere in 0 to 14 s and runs 6 s.
-                        if (Total1 <= maxDurationPerElement.TotalMilliseconds ) 
+                        if (sourceMilliseconds <= maxDurationPerElement.TotalMilliseconds ) 
                         {
                             bgnMiliSeconds = 0;
                             endMiliSeconds = bgnMiliSeconds +
-                                             Convert.ToInt32(Math.Floor(Total1));
+                                             Convert.ToInt32(Math.Floor(sourceMilliseconds));
                         }
                         else
                         {
                             bgnMiliSeconds =
                                 rnd.Next(0,
-                                         Convert.ToInt32(Math.Floor(Total1 - maxDurationPerElement.TotalMilliseconds)));
+                                         Convert.ToInt32(Math.Floor(sourceMilliseconds - maxDurationPerElement.TotalMilliseconds)));
                             endMiliSeconds = bgnMiliSeconds +
                                              Convert.ToInt32(Math.Floor(maxDurationPerElement.TotalMilliseconds));
                         }
@@ -1076,9 +1076,9 @@ namespace Calvirel.BrabeLor.BLL
                             end -= (duration - maxDuration);
                             thumbNail = Images.GetVideoThumbnail(item.FullPath, bgn + TimeSpan.FromSeconds(1.5));
 
-                            ClipItem clip1 = new ClipItem(item.UniqueID, item.FullPath, item.Name, item.Description, bgn, end,
+                            ClipItem lastClip = new ClipItem(item.UniqueID, item.FullPath, item.Name, item.Description, bgn, end,
                                                           thumbNail, item.LibraryType, item.SourceType, string.Empty);
-                            m_clipsLibrary.AddItem(clip1, position);
+                            m_clipsLibrary.AddItem(lastClip, position);
                             break;
                         }
 
@@ -1093,9 +1093,9 @@ namespace Calvirel.BrabeLor.BLL
                 // is only a suggestion passed to AddItem.
                 position += SelfDefineConvert.ConvertTimeSpanToDouble(maxDurationPerElement);
             }
-            thumbNail = Images.GetVideoThumbnail(transItem.FullPath, TimeSpan.FromSeconds(0));
-            TitleItem item2 = new TitleItem(transItem.UniqueID, transItem.FullPath, transItem.Name, transItem.Description, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5), thumbNail, transItem.LibraryType, (transItem as TitleItem).SupportedAreas, transItem.SourceType, string.Empty);
-            m_clipsLibrary.AddItem(item2, position);//add title item
+            thumbNail = Images.GetVideoThumbnail(foundationItem.FullPath, TimeSpan.FromSeconds(0));
+            TitleItem closingTitleItem = new TitleItem(foundationItem.UniqueID, foundationItem.FullPath, foundationItem.Name, foundationItem.Description, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5), thumbNail, foundationItem.LibraryType, (foundationItem as TitleItem).SupportedAreas, foundationItem.SourceType, string.Empty);
+            m_clipsLibrary.AddItem(closingTitleItem, position);//add title item
             // outro
             m_clipsLibrary.AddItem(outroItemInCollection, position);
         }
@@ -1131,20 +1131,20 @@ namespace Calvirel.BrabeLor.BLL
                 ILibraryItem item = collection[index];
                         TimeSpan end, bgn;
                         TimeSpan clipSource = collection[index].StopTime - collection[index].StartTime;
-                        double Total1 = clipSource.TotalMilliseconds;
+                        double sourceMilliseconds = clipSource.TotalMilliseconds;
 
                         int bgnMiliSeconds, endMiliSeconds;
-                        if (Total1 <= maxDurationPerElement.TotalMilliseconds) 
+                        if (sourceMilliseconds <= maxDurationPerElement.TotalMilliseconds) 
                         {
                             bgnMiliSeconds = 0;
                             endMiliSeconds = bgnMiliSeconds +
-                                             Convert.ToInt32(Math.Floor(Total1));
+                                             Convert.ToInt32(Math.Floor(sourceMilliseconds));
                         }
                         else
                         {
                             bgnMiliSeconds =
                                 rnd.Next(0,
-                                         Convert.ToInt32(Math.Floor(Total1 - maxDurationPerElement.TotalMilliseconds)));
+                                         Convert.ToInt32(Math.Floor(sourceMilliseconds - maxDurationPerElement.TotalMilliseconds)));
                             endMiliSeconds = bgnMiliSeconds +
                                              Convert.ToInt32(Math.Floor(maxDurationPerElement.TotalMilliseconds));
                         }
@@ -1227,7 +1227,7 @@ namespace Calvirel.BrabeLor.BLL
                         
                         IMovieElement added = null;
                         GraphicElement element = null;
-                        GraphicItem t_item = null;
+                        GraphicItem graphicItem = null;
                         Size itemSize = new Size();
                         if (duration + TimeSpan.FromMilliseconds(total) > maxDuration)
                         {
@@ -1238,15 +1238,15 @@ namespace Calvirel.BrabeLor.BLL
                             {
                                 return;
                             }
-							t_item = new GraphicItem(item.UniqueID, item.FullPath, item.Name, item.Description, TimeSpan.FromSeconds(0), end - bgn, item.ThumbNail, item.SourceType, string.Empty);
-                            t_item.TextType = (item as GraphicItem).TextType;
-                            t_item.SupportedAreas = (item as GraphicItem).SupportedAreas;
-                            added = m_graphicsLibrary.AddItem(t_item, SelfDefineConvert.ConvertTimeSpanToDouble(bgn));
+							graphicItem = new GraphicItem(item.UniqueID, item.FullPath, item.Name, item.Description, TimeSpan.FromSeconds(0), end - bgn, item.ThumbNail, item.SourceType, string.Empty);
+                            graphicItem.TextType = (item as GraphicItem).TextType;
+                            graphicItem.SupportedAreas = (item as GraphicItem).SupportedAreas;
+                            added = m_graphicsLibrary.AddItem(graphicItem, SelfDefineConvert.ConvertTimeSpanToDouble(bgn));
                             element = added as GraphicElement;
 
                             if (element == null) break;
 
-                            Point position1 = new Point(0, 0);
+                            Point graphicPosition = new Point(0, 0);
                             // Places the graphic at a random spot inside a 320x240 frame, so that
                             // its unscaled size still fits. It stays at 0 on an axis where it is
                             // as large as the frame or larger. Scaling happens after placement, so
@@ -1254,14 +1254,14 @@ namespace Calvirel.BrabeLor.BLL
                             int maxWidth = (int)(320 - element.Size.Width);
                             if (maxWidth > 0)
                             {
-                                position1.X = (double)rnd.Next(0, maxWidth);
+                                graphicPosition.X = (double)rnd.Next(0, maxWidth);
                             }
                             int maxHeight = (int)(240 - element.Size.Height);
                             if (maxHeight > 0)
                             {
-                                position1.Y = (double)rnd.Next(0, maxHeight);
+                                graphicPosition.Y = (double)rnd.Next(0, maxHeight);
                             }
-                            element.Position = position1;
+                            element.Position = graphicPosition;
 
                             if (scale != 100)
                             {
@@ -1275,26 +1275,26 @@ namespace Calvirel.BrabeLor.BLL
                             return;
                         }
 
-                        t_item = new GraphicItem(item.UniqueID, item.FullPath, item.Name, item.Description, TimeSpan.FromSeconds(0), end - bgn, item.ThumbNail, item.SourceType, string.Empty);
-                            t_item.TextType = (item as GraphicItem).TextType;
-                            t_item.SupportedAreas = (item as GraphicItem).SupportedAreas;
-                            added = m_graphicsLibrary.AddItem(t_item, SelfDefineConvert.ConvertTimeSpanToDouble(bgn));
+                        graphicItem = new GraphicItem(item.UniqueID, item.FullPath, item.Name, item.Description, TimeSpan.FromSeconds(0), end - bgn, item.ThumbNail, item.SourceType, string.Empty);
+                            graphicItem.TextType = (item as GraphicItem).TextType;
+                            graphicItem.SupportedAreas = (item as GraphicItem).SupportedAreas;
+                            added = m_graphicsLibrary.AddItem(graphicItem, SelfDefineConvert.ConvertTimeSpanToDouble(bgn));
                             element = added as GraphicElement;
 
                             if (element != null)
                             {
-                                 Point position1 = new Point(0, 0);
+                                 Point graphicPosition = new Point(0, 0);
                                 int maxWidth = (int)(320 - element.Size.Width);
                                 if (maxWidth > 0)
                                 {
-                                    position1.X = (double)rnd.Next(0, maxWidth);
+                                    graphicPosition.X = (double)rnd.Next(0, maxWidth);
                                 }
                                 int maxHeight = (int)(240 - element.Size.Height);
                                 if (maxHeight > 0)
                                 {
-                                    position1.Y = (double)rnd.Next(0, maxHeight);
+                                    graphicPosition.Y = (double)rnd.Next(0, maxHeight);
                                 }
-                                element.Position = position1;
+                                element.Position = graphicPosition;
 
                                 if (scale != 100)
                                 {
