@@ -423,7 +423,7 @@ namespace Calvirel.BrabeLor.BLL
         public void SynchronizeItem(IGraphic graphic)
         {
             m_movieAdapter.UpdateElement(graphic as IMovieElement);
-            UndoItem undoItem = new UndoItem(UndoType.UNDO_MODIFYIMAGE, (graphic as IMovieElement).UniqueID, (LibraryName)LibraryName.SAVED_GRAPHIC, graphic);
+            UndoItem undoItem = new UndoItem(UndoType.UNDO_MODIFYIMAGE, (graphic as IMovieElement).UniqueID, LibraryName.SAVED_GRAPHIC, graphic);
             m_undoManager.AddItem(undoItem);
             m_isUnsaved = true;
         }
@@ -755,7 +755,7 @@ namespace Calvirel.BrabeLor.BLL
                         // GoToCompleted so the sample taken next is of the first frame. On timeout
                         // the handler stays subscribed and a sample is taken anyway.
                         bool result = m_sampleWaitEvent.WaitOne(8000);
-                        Utils.Trace.Error("TimelineLibraryManager: Save movie, wait after 8000 "+result);
+                        Trace.Error("TimelineLibraryManager: Save movie, wait after 8000 "+result);
                     }
                     // A zero handle means no sample, and the thumbnail stays null.
                     bitmap = m_movieAdapter.GetSampleAt(TimeSpan.Zero);                    
@@ -1239,8 +1239,8 @@ namespace Calvirel.BrabeLor.BLL
                                 return;
                             }
 							graphicItem = new GraphicItem(item.UniqueID, item.FullPath, item.Name, item.Description, TimeSpan.FromSeconds(0), end - bgn, item.ThumbNail, item.SourceType, string.Empty);
-                            graphicItem.TextType = (item as GraphicItem).TextType;
-                            graphicItem.SupportedAreas = (item as GraphicItem).SupportedAreas;
+                            graphicItem.TextType = gItem.TextType;
+                            graphicItem.SupportedAreas = gItem.SupportedAreas;
                             added = m_graphicsLibrary.AddItem(graphicItem, SelfDefineConvert.ConvertTimeSpanToDouble(bgn));
                             element = added as GraphicElement;
 
@@ -1254,12 +1254,12 @@ namespace Calvirel.BrabeLor.BLL
                             int maxWidth = (int)(320 - element.Size.Width);
                             if (maxWidth > 0)
                             {
-                                graphicPosition.X = (double)rnd.Next(0, maxWidth);
+                                graphicPosition.X = rnd.Next(0, maxWidth);
                             }
                             int maxHeight = (int)(240 - element.Size.Height);
                             if (maxHeight > 0)
                             {
-                                graphicPosition.Y = (double)rnd.Next(0, maxHeight);
+                                graphicPosition.Y = rnd.Next(0, maxHeight);
                             }
                             element.Position = graphicPosition;
 
@@ -1268,16 +1268,16 @@ namespace Calvirel.BrabeLor.BLL
                                 itemSize = element.Size;
                                 // Size is a percentage. Example: 50 turns a 100x80 graphic into
                                 // 50x40.
-                                itemSize.Width *= (float)scale / (float)100;
-                                itemSize.Height *= (float)scale / (float)100;
+                                itemSize.Width *= (float)scale / 100;
+                                itemSize.Height *= (float)scale / 100;
                                 element.Size = itemSize;
                             }
                             return;
                         }
 
                         graphicItem = new GraphicItem(item.UniqueID, item.FullPath, item.Name, item.Description, TimeSpan.FromSeconds(0), end - bgn, item.ThumbNail, item.SourceType, string.Empty);
-                            graphicItem.TextType = (item as GraphicItem).TextType;
-                            graphicItem.SupportedAreas = (item as GraphicItem).SupportedAreas;
+                            graphicItem.TextType = gItem.TextType;
+                            graphicItem.SupportedAreas = gItem.SupportedAreas;
                             added = m_graphicsLibrary.AddItem(graphicItem, SelfDefineConvert.ConvertTimeSpanToDouble(bgn));
                             element = added as GraphicElement;
 
@@ -1287,20 +1287,20 @@ namespace Calvirel.BrabeLor.BLL
                                 int maxWidth = (int)(320 - element.Size.Width);
                                 if (maxWidth > 0)
                                 {
-                                    graphicPosition.X = (double)rnd.Next(0, maxWidth);
+                                    graphicPosition.X = rnd.Next(0, maxWidth);
                                 }
                                 int maxHeight = (int)(240 - element.Size.Height);
                                 if (maxHeight > 0)
                                 {
-                                    graphicPosition.Y = (double)rnd.Next(0, maxHeight);
+                                    graphicPosition.Y = rnd.Next(0, maxHeight);
                                 }
                                 element.Position = graphicPosition;
 
                                 if (scale != 100)
                                 {
                                     itemSize = element.Size;
-                                    itemSize.Width *= (float)scale / (float)100;
-                                    itemSize.Height *= (float)scale / (float)100;
+                                    itemSize.Width *= (float)scale / 100;
+                                    itemSize.Height *= (float)scale / 100;
                                     element.Size = itemSize;
                                 }
                             }
