@@ -204,9 +204,7 @@ namespace Calvirel.BrabeLor.BLL
         {
             ITimeLineLibrary library = GetLibraryByType(item.LibraryType);
 
-            ArrayList addedElements = null;
-            // addedElements is always null when passed in.
-            object oldValue = library.MoveItem(item, offset, addedElements);
+            object oldValue = library.MoveItem(item, offset, null);
             SetLibraryByType(item.LibraryType);
 
             if (needAddUndo && oldValue!=null)
@@ -268,8 +266,7 @@ namespace Calvirel.BrabeLor.BLL
 
             SetLibraryByType(draggedItemType);
 
-            UndoItem _undoItem = new UndoItem(UndoType.UNDO_REMOVE, draggedItemID, draggedItemType, oldValue);
-            m_undoManager.AddItem(_undoItem);
+            m_undoManager.AddItem(new UndoItem(UndoType.UNDO_REMOVE, draggedItemID, draggedItemType, oldValue));
             m_isUnsaved = true;
 
             if (TimelineChanged != null&&removedItem!=null)
@@ -304,9 +301,7 @@ namespace Calvirel.BrabeLor.BLL
         public IMovieElement UpdateItemWidth(Guid updatedItemID, LibraryName updatedItemType, Double updatedValue, ArrayList list)
         {
             ITimeLineLibrary lib = GetLibraryByType(updatedItemType);
-            IMovieElement item = lib.UpdateItemWidth(updatedItemID, updatedValue, list);
-
-            return item;
+            return lib.UpdateItemWidth(updatedItemID, updatedValue, list);
         }
 
         public void UndoUpdateItemWidth(Guid updatedItemID, LibraryName updatedItemType, Double updatedValue, ArrayList list)
@@ -318,8 +313,7 @@ namespace Calvirel.BrabeLor.BLL
 
         public void UpdateItemLeftCompleted(IMovieElement element, TimeSpan time)
         {
-            UndoItem _undoItem = new UndoItem(UndoType.UNDO_UPDATELEFT, element.UniqueID, element.LibraryType, time);
-            m_undoManager.AddItem(_undoItem);
+            m_undoManager.AddItem(new UndoItem(UndoType.UNDO_UPDATELEFT, element.UniqueID, element.LibraryType, time));
             SetLibraryByType(element.LibraryType);
             m_isUnsaved = true;
         }
@@ -327,8 +321,7 @@ namespace Calvirel.BrabeLor.BLL
         public ArrayList GetOldValues(LibraryName libraryName)
         {
             ITimeLineLibrary lib = GetLibraryByType(libraryName);
-            ArrayList oldValue = lib.GetOldValues();
-            return oldValue;
+            return lib.GetOldValues();
         }
 
 
@@ -348,8 +341,7 @@ namespace Calvirel.BrabeLor.BLL
                 if (newItem != null)
                 {
                     SetLibraryByType(newItem.LibraryType);
-                    UndoItem undoItem = new UndoItem(UndoType.UNDO_SPLIT, newItem.UniqueID, newItem.LibraryType, null);
-                    m_undoManager.AddItem(undoItem);
+                    m_undoManager.AddItem(new UndoItem(UndoType.UNDO_SPLIT, newItem.UniqueID, newItem.LibraryType, null));
                     m_isUnsaved = true;
                 }
             }
@@ -415,16 +407,14 @@ namespace Calvirel.BrabeLor.BLL
         public void SynchronizeItem(IMovieElement item, String propertyName, object propertyValue)
         {       
             m_movieAdapter.UpdateElement(item);
-            UndoItem undoItem = new UndoItem(UndoType.UNDO_UPDATE, item.UniqueID, item.LibraryType, CreatePairs(propertyName, propertyValue));
-            m_undoManager.AddItem(undoItem);
+            m_undoManager.AddItem(new UndoItem(UndoType.UNDO_UPDATE, item.UniqueID, item.LibraryType, CreatePairs(propertyName, propertyValue)));
             m_isUnsaved = true;
         }
 
         public void SynchronizeItem(IGraphic graphic)
         {
             m_movieAdapter.UpdateElement(graphic as IMovieElement);
-            UndoItem undoItem = new UndoItem(UndoType.UNDO_MODIFYIMAGE, (graphic as IMovieElement).UniqueID, LibraryName.SAVED_GRAPHIC, graphic);
-            m_undoManager.AddItem(undoItem);
+            m_undoManager.AddItem(new UndoItem(UndoType.UNDO_MODIFYIMAGE, (graphic as IMovieElement).UniqueID, LibraryName.SAVED_GRAPHIC, graphic));
             m_isUnsaved = true;
         }
 
@@ -453,9 +443,7 @@ namespace Calvirel.BrabeLor.BLL
         public void SynchronizeTextArea(ILiteralMovieElement item)
         {
             m_movieAdapter.UpdateElement(item);
-            UndoType type = UndoType.UNDO_UPDATEIMAGEAREA;
-            UndoItem undoItem = new UndoItem(type, item.UniqueID, item.LibraryType, item);
-            m_undoManager.AddItem(undoItem);
+            m_undoManager.AddItem(new UndoItem(UndoType.UNDO_UPDATEIMAGEAREA, item.UniqueID, item.LibraryType, item));
             m_isUnsaved = true;
         }
 
@@ -488,10 +476,8 @@ namespace Calvirel.BrabeLor.BLL
 
         public TimeSpan GetMaxValue()
         {
-            TimeSpan timeMax = TimeSpan.Zero;
-
            // The timeline end is the largest end time across the three tracks.
-           timeMax = (m_graphicsLibrary.MaxValue > m_clipsLibrary.MaxValue)
+           TimeSpan timeMax = (m_graphicsLibrary.MaxValue > m_clipsLibrary.MaxValue)
                              ? m_graphicsLibrary.MaxValue
                              : m_clipsLibrary.MaxValue;
 
@@ -691,8 +677,7 @@ namespace Calvirel.BrabeLor.BLL
                 // adapter track is rebound right after its library is reloaded.
                 if (DAL.LoadMovie(movieName, ref m_movieTitle, ref m_movieDirector, ref clips, ref sounds, ref graphics))
                 {
-                    ITimeLineLibrary lib;
-                    lib = GetLibraryByType(LibraryName.SAVED_MUSIC);
+                    ITimeLineLibrary lib = GetLibraryByType(LibraryName.SAVED_MUSIC);
                     lib.LoadItems(sounds);
                     m_movieAdapter.Musics = this.Sounds;
                     lib = GetLibraryByType(LibraryName.SAVED_GRAPHIC);
@@ -741,7 +726,6 @@ namespace Calvirel.BrabeLor.BLL
                 {
 
                    
-					IntPtr bitmap = IntPtr.Zero;
                     
                     if (m_movieAdapter.CurrentPosition != TimeSpan.Zero)
                     {
@@ -758,7 +742,7 @@ namespace Calvirel.BrabeLor.BLL
                         Trace.Error("TimelineLibraryManager: Save movie, wait after 8000 "+result);
                     }
                     // A zero handle means no sample, and the thumbnail stays null.
-                    bitmap = m_movieAdapter.GetSampleAt(TimeSpan.Zero);                    
+                    IntPtr bitmap = m_movieAdapter.GetSampleAt(TimeSpan.Zero);                    
 
                     if (bitmap != IntPtr.Zero)
                     {
@@ -1026,8 +1010,7 @@ namespace Calvirel.BrabeLor.BLL
             
                 
                 
-            BitmapSource thumbNail = null;
-            thumbNail = Images.GetVideoThumbnail(remoteItem.FullPath, TimeSpan.FromSeconds(0));
+            BitmapSource thumbNail = Images.GetVideoThumbnail(remoteItem.FullPath, TimeSpan.FromSeconds(0));
             // Builds a 5-second title from the chosen remote item. The cast to TitleItem assumes
             // the remote item is a TitleItem; anything else gives null and throws.
             TitleItem titleItem = new TitleItem(remoteItem.UniqueID, remoteItem.FullPath, remoteItem.Name, remoteItem.Description, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(5), thumbNail, remoteItem.LibraryType, (remoteItem as TitleItem).SupportedAreas, remoteItem.SourceType, string.Empty);
