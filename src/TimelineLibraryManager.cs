@@ -899,7 +899,7 @@ namespace Calvirel.BrabeLor.BLL
                 {
                     break;
                 }
-                else if (m_clipsLibrary.GetItem(clipItemId).Duration < TimeSpan.FromSeconds(4))
+                else if (m_clipsLibrary.GetItem(clipItemId).Duration < TimeSpan.FromSeconds(ValidClipDuration))
                 {
                     m_clipsLibrary.AddItem(randTransitionItem, m_clipsLibrary.GetItem(clipItemId));
                     break;
